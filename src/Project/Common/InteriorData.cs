@@ -1,0 +1,11 @@
+namespace Project.Common
+{
+  // インテリア
+  public class InteriorData
+  {
+    // カテゴリー
+    public enum Category
+    {
+    }
+  }
+}
