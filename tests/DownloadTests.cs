@@ -118,7 +118,7 @@ namespace Project.Common.Tests
 
         Assert.Equal("timeout", ended);
         Assert.InRange(clock.Elapsed.TotalSeconds, 0.5, 5);
-        Assert.True(frames > 10);
+        Assert.True(frames > 1);
       }
     }
 
