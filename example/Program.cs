@@ -31,8 +31,9 @@ string url = args[0], name = args[1];
 var hash = Hash128.Parse(args[2]);
 var manager = AssetBundleCacheManager.Instance;
 Console.WriteLine("cached: " + AssetBundleCacheManager.HasCache(name, hash));
-var ended = "loaded from the cache, nothing downloaded";
+var ended = "";
 manager.StartCoroutine(manager.LoadOrDownload(url, name, hash,
+  bundle => ended = "loaded " + bundle.bytes.Length + " bytes from the cache, nothing downloaded",
   www =>
   {
     AssetBundleCacheManager.Save(name, hash, www.downloadHandler.data);

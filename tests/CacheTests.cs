@@ -88,6 +88,10 @@ namespace Project.Common.Tests
       Assert.True(AssetBundleCacheManager.Delete("delete"));
       Assert.False(File.Exists(AssetBundleCacheManager.GetPath("delete")));
       Assert.True(AssetBundleCacheManager.Delete("delete"));
+
+      AssetBundleCacheManager.Save("delete", hash, body);
+      Assert.True(AssetBundleCacheManager.Delete("delete", hash));
+      Assert.False(AssetBundleCacheManager.HasCache("delete", hash));
     }
 
     [Fact]

@@ -128,14 +128,14 @@ namespace Project.Common.Tests
       using (var server = new LoopbackServer("200 OK", body))
       {
         var manager = AssetBundleCacheManager.Instance;
-        AssetBundleCacheManager.Delete("either_" + hash);
-        Run(manager.LoadOrDownload(server.url, "either", hash, End("complete"), End("failed"), End("timeout"), www => { }));
+        AssetBundleCacheManager.Delete("either", hash);
+        Run(manager.LoadOrDownload(server.url, "either", hash, bundle => ended = "cache", End("complete"), End("failed"), End("timeout"), www => { }));
         Assert.Equal("complete", ended);
 
-        ended = null;
         AssetBundleCacheManager.Save("either", hash, data);
-        Run(manager.LoadOrDownload(server.url, "either", hash, End("complete"), End("failed"), End("timeout"), www => { }));
-        Assert.Null(ended);
+        data = null;
+        Run(manager.LoadOrDownload(server.url, "either", hash, bundle => data = bundle.bytes, End("complete"), End("failed"), End("timeout"), www => { }));
+        Assert.Equal(body, data);
         Assert.Single(server.requests);
       }
     }

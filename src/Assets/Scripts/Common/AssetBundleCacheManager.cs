@@ -218,6 +218,7 @@ namespace Project.Common
             if (false == readUint8Array.SequenceEqual(verUint8Array))
             {
               // バージョン不一致ならキャッシュから抹消
+              fs.Close();
               currentFile.Delete();
               return null;
             }
@@ -239,16 +240,18 @@ namespace Project.Common
     /// <param name="url">                 url</param>
     /// <param name="assetBundleName">     ファイル名</param>
     /// <param name="hash">                ハッシュ</param>
+    /// <param name="onLoad">              キャッシュから読み込んだ時の処理</param>
     /// <param name="onComplete">          完了処理</param>
     /// <param name="onFailed">            エラー処理</param>
     /// <param name="onTimeOut">           タイムアウト処理</param>
     /// <param name="onRuntime">           実行時処理</param>
     /// <param name="inTimeOut">           タイムアウト(デフォルト5秒)</param>
-    public IEnumerator LoadOrDownload(string url, string assetBundleName, Hash128 hash, UnityAction<UnityWebRequest> onComplete, UnityAction<UnityWebRequest> onFailed, UnityAction<UnityWebRequest> onTimeOut, UnityAction<UnityWebRequest> onRuntime, float inTimeOut = 5f)
+    public IEnumerator LoadOrDownload(string url, string assetBundleName, Hash128 hash, UnityAction<AssetBundle> onLoad, UnityAction<UnityWebRequest> onComplete, UnityAction<UnityWebRequest> onFailed, UnityAction<UnityWebRequest> onTimeOut, UnityAction<UnityWebRequest> onRuntime, float inTimeOut = 5f)
     {
       var bundle = Load(assetBundleName, hash);
       if (null != bundle)
       {
+        onLoad(bundle);
         yield return null;
       }
       else
@@ -290,9 +293,10 @@ namespace Project.Common
     /// assetBundleNameのバンドル削除
     /// </summary>
     /// <param name="assetBundleName">管理名</param>
-    static public bool Delete(string assetBundleName)
+    /// <param name="hash">バージョン番号(無効ならhash無しの旧ファイル)</param>
+    static public bool Delete(string assetBundleName, Hash128 hash = default(Hash128))
     {
-      var file = new FileInfo(GetPath(assetBundleName));
+      var file = new FileInfo(GetPath(hash.isValid ? assetBundleName + "_" + hash.ToString() : assetBundleName));
       if (file.Exists)
       {
         try
