@@ -209,7 +209,7 @@ namespace Project.Common
           int dataIdx = 1;
 
           parsedData.mediumItemList = new List<Project.Common.StudyChartMediumItem>();
-          foreach (JsonData data in ((JsonData)result.responseData[dataIdx++]).OfType<JsonData>())
+          foreach (JsonData data in result.responseData[dataIdx++].OfType<JsonData>())
           {
             int column = 0;
             StudyChartMediumItem item = new Project.Common.StudyChartMediumItem();
@@ -251,7 +251,7 @@ namespace Project.Common
           int dataIdx = 1;
 
           parsedData.smallItemList = new List<Project.Common.StudyChartSmallItem>();
-          foreach (JsonData data in ((JsonData)result.responseData[dataIdx++]).OfType<JsonData>())
+          foreach (JsonData data in result.responseData[dataIdx++].OfType<JsonData>())
           {
             int column = 0;
             StudyChartSmallItem item = new Project.Common.StudyChartSmallItem();
